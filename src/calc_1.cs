@@ -9,8 +9,8 @@ namespace TheCalcMan
     public partial class calc
     {
         /// <summary>
-        /// Returns n! as text. It returns "0" for n &lt;= 0, not 1, and returns "Value too large"
-        /// once the product no longer fits in a ulong, which first happens at 21.
+        /// Returns n! as text, with 0! = 1. It returns "0" for n &lt; 0, and returns "Value too
+        /// large" once the product no longer fits in a ulong, which first happens at 21.
         /// </summary>
         private string CalcFactorial(int number)
         {
@@ -18,7 +18,7 @@ namespace TheCalcMan
             try
             {
                 ulong intfactorial;
-                if (Conversion.Int(number) > 0)
+                if (Conversion.Int(number) >= 0)
                 {
                     intfactorial = 1;
                     while (number > 1)
