@@ -14,6 +14,7 @@ namespace TheCalcMan.Tests
     /// </summary>
     internal static class Program
     {
+        // NUnit redirects Console.Out while a test runs, so failures go to the real one.
         private static readonly System.IO.TextWriter Out = Console.Out;
 
         [STAThread()]
