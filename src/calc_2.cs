@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 
 using Microsoft.VisualBasic;
@@ -30,7 +31,7 @@ namespace TheCalcMan
                         f = strDetermineOprator(txtQuery.Text);
                         if ((f ?? "") == "+")
                         {
-                            txtResult.Text = Conversions.ToString(Conversion.Val(intDetFirst(txtQuery.Text, "+")) + Conversion.Val(intDetSecond(txtQuery.Text, "+")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(intDetSecond(txtQuery.Text, "+")));
                             // AfterCalc re-reads the result from txtResult, so the argument passed
                             // here is not used.
                             AfterCalc(result);
@@ -89,7 +90,7 @@ namespace TheCalcMan
                         f = strDetermineOprator(txtQuery.Text);
                         if ((f ?? "") == "+")
                         {
-                            txtResult.Text = Conversions.ToString(Conversion.Val(intDetFirst(txtQuery.Text, "+")) + Conversion.Val(intDetSecond(txtQuery.Text, "+")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(intDetSecond(txtQuery.Text, "+")));
                             cs = "+";
                             AfterCalc(result);
                         }
@@ -135,7 +136,7 @@ namespace TheCalcMan
                                 {
                                     case "+":
                                         {
-                                            txtResult.Text = Conversions.ToString(Conversion.Val(result) + Conversion.Val(txtQuery.Text));
+                                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(result) + Conversion.Val(txtQuery.Text));
                                             AfterCalc(result);
                                             break;
                                         }
@@ -220,14 +221,15 @@ namespace TheCalcMan
         }
 
         /// <summary>
-        /// Picks the first operator found in the fixed order / * + - ^ !, not by position. "2-3*4"
+        /// Picks the first operator found in the fixed order / * + ^ - !, not by position. "2-3*4"
         /// is read as "*", which gives the operands "2-3" and "4" and then throws in conversion.
         /// </summary>
         private string strDetermineOprator(string strQuery)
         {
             string strDetermineOpratorRet = default(string);
             // A leading minus such as "-3+4" is seen as "+" because "+" is checked first, and the
-            // first operand becomes "-3".
+            // first operand becomes "-3". The minus is looked for after "^" and from position 2,
+            // so the sign of the first operand or of an exponent is not taken as the operator.
             if (Strings.InStr(1, strQuery, "/", CompareMethod.Text) > 0)
             {
                 strDetermineOpratorRet = "/";
@@ -240,13 +242,13 @@ namespace TheCalcMan
             {
                 strDetermineOpratorRet = "+";
             }
-            else if (Strings.InStr(1, strQuery, "-", CompareMethod.Text) > 0)
-            {
-                strDetermineOpratorRet = "-";
-            }
             else if (Strings.InStr(1, strQuery, "^", CompareMethod.Text) > 0)
             {
                 strDetermineOpratorRet = "^";
+            }
+            else if (Strings.InStr(2, strQuery, "-", CompareMethod.Text) > 0)
+            {
+                strDetermineOpratorRet = "-";
             }
             else if (Strings.InStr(1, strQuery, "!", CompareMethod.Text) > 0)
             {
@@ -263,7 +265,8 @@ namespace TheCalcMan
         /// <summary>
         /// Returns the text before the operator, or the last result if the query starts with "r".
         /// With the operator at position 1, the length is 0, so the result is an empty string and
-        /// not the previous result.
+        /// not the previous result. A minus is looked for from position 2, so a leading minus
+        /// stays with the first operand.
         /// </summary>
         private string intDetFirst(string strQuery, string strOptr)
         {
@@ -276,7 +279,7 @@ namespace TheCalcMan
                 }
                 else
                 {
-                    intDetFirstRet = Strings.Mid(strQuery, 1, checked(Strings.InStr(1, strQuery, strOptr, CompareMethod.Text) - 1));
+                    intDetFirstRet = Strings.Mid(strQuery, 1, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) - 1));
                 }
             }
             catch (Exception ex)
@@ -296,7 +299,7 @@ namespace TheCalcMan
             {
                 // An "r" right after the operator means the last result. For "5*r" the second
                 // operand is result.
-                if ((Strings.Mid(strQuery, checked(Strings.InStr(1, strQuery, strOptr, CompareMethod.Text) + 1), 1) ?? "") == "r")
+                if ((Strings.Mid(strQuery, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) + 1), 1) ?? "") == "r")
                 {
                     intDetSecondRet = result;
                 }
@@ -304,7 +307,7 @@ namespace TheCalcMan
                 {
                     // The length is len - pos, which is everything after the operator. For "12+34"
                     // that is pos 3 and length 2, giving "34".
-                    intDetSecondRet = Strings.Mid(strQuery, checked(Strings.InStr(1, strQuery, strOptr, CompareMethod.Text) + 1), checked(strQuery.Length - Strings.InStr(1, strQuery, strOptr, CompareMethod.Text)));
+                    intDetSecondRet = Strings.Mid(strQuery, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) + 1), checked(strQuery.Length - Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text)));
                 }
             }
             catch (Exception ex)
@@ -319,11 +322,12 @@ namespace TheCalcMan
 
         /// <summary>
         /// Stores the displayed value back as a number through Val, so text such as "Value too
-        /// large" is stored as "0".
+        /// large" is stored as "0". Val reads only a dot, so the culture's decimal separator is
+        /// turned into one first.
         /// </summary>
         private void AfterCalc(string res)
         {
-            result = Conversions.ToString(Conversion.Val(txtResult.Text));
+            result = Conversions.ToString(Conversion.Val(Strings.Replace(txtResult.Text, NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, ".")));
             txtQuery.SelectAll();
         }
     }

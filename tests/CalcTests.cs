@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -151,6 +152,7 @@ namespace TheCalcMan.Tests
             Assert.AreEqual("42", Enter("84/2"));
             Assert.AreEqual("1024", Enter("2^10"));
             Assert.AreEqual("1", Enter("-3+4"), "+ is looked for before -");
+            Assert.AreEqual("-14", MessageBoxOf(() => Enter("-10-4")) ?? Calc.txtResult.Text, "a leading minus is the first operand's sign");
         }
 
         [Test]
@@ -171,6 +173,18 @@ namespace TheCalcMan.Tests
             Enter("6*7");
             Assert.AreEqual("47", Enter("r+5"));
             Assert.AreEqual("235", Enter("5*r"));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Enter("5/2");
+                Assert.AreEqual("3", Enter("r+0,5"), "a result with a decimal comma is kept whole");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Test]
