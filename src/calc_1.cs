@@ -91,7 +91,8 @@ namespace TheCalcMan
         {
             // The width is saved only when a resize drag ends, and InitializeRegistry reads it
             // back.
-            My.MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan").SetValue("Width", Width.ToString());
+            using (var key = My.MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan"))
+                key.SetValue("Width", Width.ToString());
         }
 
         private void Notify_Click(object sender, EventArgs e)

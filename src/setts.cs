@@ -141,8 +141,10 @@ namespace TheCalcMan
         {
             // Checked.ToString() stores "True" or "False", the same text setts_Load compares
             // against; CreateSubKey opens the key if it already exists.
-            MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan").SetValue("Tranparency", this.chkTransparency.Checked.ToString());
-            MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan").SetValue("Constant Operaor", this.chkConstantOperator.Checked.ToString());
+            using (var key = MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan"))
+                key.SetValue("Tranparency", this.chkTransparency.Checked.ToString());
+            using (var key = MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan"))
+                key.SetValue("Constant Operaor", this.chkConstantOperator.Checked.ToString());
             Interaction.MsgBox("Saved", MsgBoxStyle.Information, null);
         }
 
@@ -168,7 +170,8 @@ namespace TheCalcMan
                 // Writing the executable path under the user's Run key makes Windows launch this
                 // path at logon; the path is fixed at the time of the click, so moving the program
                 // breaks it.
-                MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").SetValue("TheCalcMan", Application.ExecutablePath);
+                using (var key = MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+                    key.SetValue("TheCalcMan", Application.ExecutablePath);
                 Interaction.MsgBox("Done.", MsgBoxStyle.OkOnly, null);
             }
             catch (Exception exception)
