@@ -142,9 +142,10 @@ namespace TheCalcMan
             // Checked.ToString() stores "True" or "False", the same text setts_Load compares
             // against; CreateSubKey opens the key if it already exists.
             using (var key = MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan"))
+            {
                 key.SetValue("Tranparency", this.chkTransparency.Checked.ToString());
-            using (var key = MyProject.Computer.Registry.CurrentUser.CreateSubKey(@"Software\LanviRix Corp.\TheCalcMan"))
                 key.SetValue("Constant Operaor", this.chkConstantOperator.Checked.ToString());
+            }
             Interaction.MsgBox("Saved", MsgBoxStyle.Information, null);
         }
 
