@@ -20,48 +20,48 @@ namespace TheCalcMan
                 if (e.KeyCode == Keys.Return)
                 {
                     // In normal mode each expression stands alone. In constant-operator mode the
-                    // operator is remembered in cs, so a bare number typed later is applied to the
-                    // last result.
+                    // operator is remembered in lastOperator, so a bare number typed later is applied
+                    // to the last result.
                     if (ConstantOperator == false)
                     {
                         Text = "TheCalcMan";
-                        string f;
+                        string strOptr;
                         // Only one operator is detected per query. Text with no operator gets "N"
                         // and is checked for commands.
-                        f = strDetermineOprator(txtQuery.Text);
-                        if ((f ?? "") == "+")
+                        strOptr = strDetermineOprator(txtQuery.Text);
+                        if ((strOptr ?? "") == "+")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(intDetSecond(txtQuery.Text, "+")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(strDetSecond(txtQuery.Text, "+")));
                             // AfterCalc re-reads the result from txtResult, so the argument passed
                             // here is not used.
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "-")
+                        else if ((strOptr ?? "") == "-")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(intDetSecond(txtQuery.Text, "-")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(strDetSecond(txtQuery.Text, "-")));
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "*")
+                        else if ((strOptr ?? "") == "*")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(intDetSecond(txtQuery.Text, "*")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(strDetSecond(txtQuery.Text, "*")));
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "/")
+                        else if ((strOptr ?? "") == "/")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(intDetSecond(txtQuery.Text, "/")));
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(strDetSecond(txtQuery.Text, "/")));
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "^")
+                        else if ((strOptr ?? "") == "^")
                         {
-                            txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(intDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(intDetSecond(txtQuery.Text, "^"))));
+                            txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(strDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(strDetSecond(txtQuery.Text, "^"))));
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "!")
+                        else if ((strOptr ?? "") == "!")
                         {
-                            txtResult.Text = CalcFactorial(Conversions.ToInteger(intDetFirst(txtQuery.Text, "!")));
+                            txtResult.Text = CalcFactorial(Conversions.ToInteger(strDetFirst(txtQuery.Text, "!")));
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "N")
+                        else if ((strOptr ?? "") == "N")
                         {
                             txtResult.Text = "";
                             // Command words are matched case-insensitively against the whole
@@ -86,45 +86,45 @@ namespace TheCalcMan
                     }
                     else
                     {
-                        string f;
-                        f = strDetermineOprator(txtQuery.Text);
-                        if ((f ?? "") == "+")
+                        string strOptr;
+                        strOptr = strDetermineOprator(txtQuery.Text);
+                        if ((strOptr ?? "") == "+")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(intDetSecond(txtQuery.Text, "+")));
-                            cs = "+";
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(strDetSecond(txtQuery.Text, "+")));
+                            lastOperator = "+";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "-")
+                        else if ((strOptr ?? "") == "-")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(intDetSecond(txtQuery.Text, "-")));
-                            cs = "-";
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(strDetSecond(txtQuery.Text, "-")));
+                            lastOperator = "-";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "*")
+                        else if ((strOptr ?? "") == "*")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(intDetSecond(txtQuery.Text, "*")));
-                            cs = "*";
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(strDetSecond(txtQuery.Text, "*")));
+                            lastOperator = "*";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "/")
+                        else if ((strOptr ?? "") == "/")
                         {
-                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(intDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(intDetSecond(txtQuery.Text, "/")));
-                            cs = "/";
+                            txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(strDetSecond(txtQuery.Text, "/")));
+                            lastOperator = "/";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "^")
+                        else if ((strOptr ?? "") == "^")
                         {
-                            txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(intDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(intDetSecond(txtQuery.Text, "^"))));
-                            cs = "^";
+                            txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(strDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(strDetSecond(txtQuery.Text, "^"))));
+                            lastOperator = "^";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "!")
+                        else if ((strOptr ?? "") == "!")
                         {
-                            txtResult.Text = CalcFactorial(Conversions.ToInteger(intDetFirst(txtQuery.Text, "!")));
-                            cs = "!";
+                            txtResult.Text = CalcFactorial(Conversions.ToInteger(strDetFirst(txtQuery.Text, "!")));
+                            lastOperator = "!";
                             AfterCalc(result);
                         }
-                        else if ((f ?? "") == "N")
+                        else if ((strOptr ?? "") == "N")
                         {
                             if (Operators.CompareString("setts", Strings.LCase(txtQuery.Text), false) == 0)
                             {
@@ -132,7 +132,7 @@ namespace TheCalcMan
                             }
                             else if (Conversion.Val(txtQuery.Text) > 0)
                             {
-                                switch (cs ?? "")
+                                switch (lastOperator ?? "")
                                 {
                                     case "+":
                                         {
@@ -172,7 +172,7 @@ namespace TheCalcMan
                                             AfterCalc(result);
                                             break;
                                         }
-                                    // cs is never set to "N", so this branch is not reached
+                                    // lastOperator is never set to "N", so this branch is not reached
                                     // through the constant-operator path.
                                     case "N":
                                         {
@@ -197,7 +197,7 @@ namespace TheCalcMan
                                             break;
                                         }
                                 }
-                                Text = "TheCalcMan: Constant Operator: " + cs;
+                                Text = "TheCalcMan: Constant Operator: " + lastOperator;
                             }
                             else
                             {
@@ -268,56 +268,56 @@ namespace TheCalcMan
         /// not the previous result. A minus is looked for from position 2, so a leading minus
         /// stays with the first operand.
         /// </summary>
-        private string intDetFirst(string strQuery, string strOptr)
+        private string strDetFirst(string strQuery, string strOptr)
         {
-            string intDetFirstRet = default(string);
+            string strDetFirstRet = default(string);
             try
             {
                 if ((Strings.Mid(strQuery, 1, 1) ?? "") == "r")
                 {
-                    intDetFirstRet = result;
+                    strDetFirstRet = result;
                 }
                 else
                 {
-                    intDetFirstRet = Strings.Mid(strQuery, 1, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) - 1));
+                    strDetFirstRet = Strings.Mid(strQuery, 1, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) - 1));
                 }
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                intDetFirstRet = result;
+                strDetFirstRet = result;
                 ProjectData.ClearProjectError();
             }
 
-            return intDetFirstRet;
+            return strDetFirstRet;
         }
 
-        private string intDetSecond(string strQuery, string strOptr)
+        private string strDetSecond(string strQuery, string strOptr)
         {
-            string intDetSecondRet = default(string);
+            string strDetSecondRet = default(string);
             try
             {
                 // An "r" right after the operator means the last result. For "5*r" the second
                 // operand is result.
                 if ((Strings.Mid(strQuery, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) + 1), 1) ?? "") == "r")
                 {
-                    intDetSecondRet = result;
+                    strDetSecondRet = result;
                 }
                 else
                 {
                     // The length is len - pos, which is everything after the operator. For "12+34"
                     // that is pos 3 and length 2, giving "34".
-                    intDetSecondRet = Strings.Mid(strQuery, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) + 1), checked(strQuery.Length - Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text)));
+                    strDetSecondRet = Strings.Mid(strQuery, checked(Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text) + 1), checked(strQuery.Length - Strings.InStr(strOptr == "-" ? 2 : 1, strQuery, strOptr, CompareMethod.Text)));
                 }
             }
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                intDetSecondRet = result;
+                strDetSecondRet = result;
                 ProjectData.ClearProjectError();
             }
 
-            return intDetSecondRet;
+            return strDetSecondRet;
         }
 
         /// <summary>

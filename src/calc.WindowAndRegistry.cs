@@ -240,12 +240,12 @@ namespace TheCalcMan
             constsval = new string[checked(c + 1)];
             consts = new string[checked(c + 1)];
             {
-                var withBlock = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
+                var constsKey = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
                 int loopTo = checked(c - 1);
                 for (int i = 0; i <= loopTo; i++)
                 {
-                    consta[i] = withBlock.GetValueNames()[i];
-                    constsval[i] = Conversions.ToString(withBlock.GetValue(consta[i]));
+                    consta[i] = constsKey.GetValueNames()[i];
+                    constsval[i] = Conversions.ToString(constsKey.GetValue(consta[i]));
                     consts.SetValue(constsval[i], i);
                 }
             }
@@ -270,11 +270,11 @@ namespace TheCalcMan
             constsval = new string[checked(c + 1)];
             consts = new string[checked(c + 1)];
             {
-                var withBlock = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
+                var constsKey = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
                 int loopTo = checked(c - 1);
                 for (int i = 0; i <= loopTo; i++)
                 {
-                    consta[i] = withBlock.GetValueNames()[i];
+                    consta[i] = constsKey.GetValueNames()[i];
                     consts.SetValue(consta[i], i);
                 }
             }

@@ -156,7 +156,7 @@ namespace TheCalcMan
         /// This is the last operator used in constant-operator mode. It stays empty until the first
         /// full expression sets it, and then no operator case matches.
         /// </summary>
-        private string cs = "";
+        private string lastOperator = "";
         /// <summary>
         /// This is the fade-in level in percent, raised by 10 on each timer tick.
         /// </summary>
