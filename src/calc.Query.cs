@@ -29,39 +29,39 @@ namespace TheCalcMan
                         // Only one operator is detected per query. Text with no operator gets "N"
                         // and is checked for commands.
                         strOptr = strDetermineOprator(txtQuery.Text);
-                        if ((strOptr ?? "") == "+")
+                        if (strOptr == "+")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(strDetSecond(txtQuery.Text, "+")));
                             // AfterCalc re-reads the result from txtResult, so the argument passed
                             // here is not used.
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "-")
+                        else if (strOptr == "-")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(strDetSecond(txtQuery.Text, "-")));
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "*")
+                        else if (strOptr == "*")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(strDetSecond(txtQuery.Text, "*")));
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "/")
+                        else if (strOptr == "/")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(strDetSecond(txtQuery.Text, "/")));
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "^")
+                        else if (strOptr == "^")
                         {
                             txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(strDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(strDetSecond(txtQuery.Text, "^"))));
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "!")
+                        else if (strOptr == "!")
                         {
                             txtResult.Text = CalcFactorial(Conversions.ToInteger(strDetFirst(txtQuery.Text, "!")));
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "N")
+                        else if (strOptr == "N")
                         {
                             txtResult.Text = "";
                             // Command words are matched case-insensitively against the whole
@@ -88,43 +88,43 @@ namespace TheCalcMan
                     {
                         string strOptr;
                         strOptr = strDetermineOprator(txtQuery.Text);
-                        if ((strOptr ?? "") == "+")
+                        if (strOptr == "+")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "+")) + Conversions.ToDouble(strDetSecond(txtQuery.Text, "+")));
                             lastOperator = "+";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "-")
+                        else if (strOptr == "-")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "-")) - Conversions.ToDouble(strDetSecond(txtQuery.Text, "-")));
                             lastOperator = "-";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "*")
+                        else if (strOptr == "*")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "*")) * Conversions.ToDouble(strDetSecond(txtQuery.Text, "*")));
                             lastOperator = "*";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "/")
+                        else if (strOptr == "/")
                         {
                             txtResult.Text = Conversions.ToString(Conversions.ToDouble(strDetFirst(txtQuery.Text, "/")) / Conversions.ToDouble(strDetSecond(txtQuery.Text, "/")));
                             lastOperator = "/";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "^")
+                        else if (strOptr == "^")
                         {
                             txtResult.Text = Conversions.ToString(Math.Pow(Conversions.ToDouble(strDetFirst(txtQuery.Text, "^")), Conversions.ToDouble(strDetSecond(txtQuery.Text, "^"))));
                             lastOperator = "^";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "!")
+                        else if (strOptr == "!")
                         {
                             txtResult.Text = CalcFactorial(Conversions.ToInteger(strDetFirst(txtQuery.Text, "!")));
                             lastOperator = "!";
                             AfterCalc(result);
                         }
-                        else if ((strOptr ?? "") == "N")
+                        else if (strOptr == "N")
                         {
                             if (Operators.CompareString("setts", Strings.LCase(txtQuery.Text), false) == 0)
                             {
@@ -132,7 +132,7 @@ namespace TheCalcMan
                             }
                             else if (Conversion.Val(txtQuery.Text) > 0)
                             {
-                                switch (lastOperator ?? "")
+                                switch (lastOperator)
                                 {
                                     case "+":
                                         {

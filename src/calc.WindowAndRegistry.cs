@@ -18,7 +18,7 @@ namespace TheCalcMan
             try
             {
                 ulong intfactorial;
-                if (Conversion.Int(number) >= 0)
+                if (number >= 0)
                 {
                     intfactorial = 1;
                     while (number > 1)
@@ -35,7 +35,7 @@ namespace TheCalcMan
                 }
                 else
                 {
-                    CalcFactorialRet = Conversions.ToString(0);
+                    CalcFactorialRet = "0";
                 }
             }
             catch (Exception ex)

@@ -209,7 +209,7 @@ namespace TheCalcMan
             //txtQuery
             //
             this.txtQuery.Dock = System.Windows.Forms.DockStyle.Top;
-            this.txtQuery.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, Conversions.ToByte("0"));
+            this.txtQuery.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.txtQuery.Location = new System.Drawing.Point(0, 0);
             this.txtQuery.Name = "txtQuery";
             this.txtQuery.Size = new System.Drawing.Size(463, 29);
@@ -218,7 +218,7 @@ namespace TheCalcMan
             //txtResult
             //
             this.txtResult.Dock = System.Windows.Forms.DockStyle.Top;
-            this.txtResult.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, Conversions.ToByte("0"));
+            this.txtResult.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.txtResult.Location = new System.Drawing.Point(0, 29);
             this.txtResult.Name = "txtResult";
             this.txtResult.Size = new System.Drawing.Size(463, 29);
