@@ -58,9 +58,9 @@ namespace TheCalcMan
             this.Button1 = new Button();
             base.SuspendLayout();
             this.btnSave.Font = new Font("Microsoft Sans Serif", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.btnSave.Location = new Point(0x91, 0x1f);
+            this.btnSave.Location = new Point(145, 31);
             this.btnSave.Name = "btnSave";
-            this.btnSave.Size = new Size(0x87, 0x15);
+            this.btnSave.Size = new Size(135, 21);
             this.btnSave.TabIndex = 0;
             this.btnSave.Text = "Save Settings";
             this.btnSave.UseVisualStyleBackColor = true;
@@ -69,26 +69,26 @@ namespace TheCalcMan
             this.chkTransparency.CheckState = CheckState.Checked;
             this.chkTransparency.Location = new Point(12, 12);
             this.chkTransparency.Name = "chkTransparency";
-            this.chkTransparency.Size = new Size(0x7f, 0x11);
+            this.chkTransparency.Size = new Size(127, 17);
             this.chkTransparency.TabIndex = 2;
             this.chkTransparency.Text = "Enable Transparency";
             this.chkTransparency.UseVisualStyleBackColor = true;
             this.chkConstantOperator.AutoSize = true;
-            this.chkConstantOperator.Location = new Point(12, 0x23);
+            this.chkConstantOperator.Location = new Point(12, 35);
             this.chkConstantOperator.Name = "chkConstantOperator";
-            this.chkConstantOperator.Size = new Size(0x70, 0x11);
+            this.chkConstantOperator.Size = new Size(112, 17);
             this.chkConstantOperator.TabIndex = 3;
             this.chkConstantOperator.Text = "Constant Operator";
             this.chkConstantOperator.UseVisualStyleBackColor = true;
-            this.Button1.Location = new Point(0x91, 8);
+            this.Button1.Location = new Point(145, 8);
             this.Button1.Name = "Button1";
-            this.Button1.Size = new Size(0x87, 0x15);
+            this.Button1.Size = new Size(135, 21);
             this.Button1.TabIndex = 4;
             this.Button1.Text = "Start with Winodws";
             this.Button1.UseVisualStyleBackColor = true;
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(0x127, 0x3f);
+            this.ClientSize = new Size(295, 63);
             this.Controls.Add(this.Button1);
             this.Controls.Add(this.chkConstantOperator);
             this.Controls.Add(this.chkTransparency);
@@ -132,7 +132,6 @@ namespace TheCalcMan
             catch (Exception exception)
             {
                 ProjectData.SetProjectError(exception);
-                Exception exception2 = exception;
                 ProjectData.ClearProjectError();
             }
         }
@@ -179,7 +178,6 @@ namespace TheCalcMan
             {
                 // Any failure, not only a denied permission, ends up in this message.
                 ProjectData.SetProjectError(exception);
-                Exception exception2 = exception;
                 Interaction.MsgBox("Failed. Permission to write at Registry not granted", MsgBoxStyle.OkOnly, null);
                 ProjectData.ClearProjectError();
             }
