@@ -174,7 +174,7 @@ namespace TheCalcMan
             calcwidth = 471;
             ConstantOperator = false;
             // The order matches the precedence used in strDetermineOprator.
-            oprators = new string[] { "/", "*", "+", "-", "^", "!" };
+            oprators = new string[] { "/", "*", "+", "^", "-", "!" };
             // Handlers are wired through the property setters inside InitializeComponent, so it
             // must run before any control is used.
             InitializeComponent();
