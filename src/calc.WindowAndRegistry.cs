@@ -241,12 +241,11 @@ namespace TheCalcMan
             consts = new string[checked(c + 1)];
             {
                 var constsKey = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
-                int loopTo = checked(c - 1);
-                for (int i = 0; i <= loopTo; i++)
+                for (int i = 0; i < c; i++)
                 {
                     consta[i] = constsKey.GetValueNames()[i];
                     constsval[i] = Conversions.ToString(constsKey.GetValue(consta[i]));
-                    consts.SetValue(constsval[i], i);
+                    consts[i] = constsval[i];
                 }
             }
             loadconstantsvalRet = consts;
@@ -262,20 +261,17 @@ namespace TheCalcMan
         {
             string[] loadconstantsRet = default(string[]);
             string[] consts;
-            string[] constsval;
             string[] consta;
             int c;
             c = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts", true).ValueCount;
             consta = new string[checked(c + 1)];
-            constsval = new string[checked(c + 1)];
             consts = new string[checked(c + 1)];
             {
                 var constsKey = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts");
-                int loopTo = checked(c - 1);
-                for (int i = 0; i <= loopTo; i++)
+                for (int i = 0; i < c; i++)
                 {
                     consta[i] = constsKey.GetValueNames()[i];
-                    consts.SetValue(consta[i], i);
+                    consts[i] = consta[i];
                 }
             }
             loadconstantsRet = consts;
@@ -294,9 +290,6 @@ namespace TheCalcMan
                 if (My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts").ValueCount > 0)
                 {
                     intConstCount = My.MyProject.Computer.Registry.CurrentUser.OpenSubKey(@"Software\LanviRix Corp.\TheCalcMan\consts", true).ValueCount;
-                    // These arrays are replaced right away by the loader results.
-                    constsval = new string[checked(intConstCount + 1)];
-                    consts = new string[checked(intConstCount + 1)];
                     constsval = loadconstantsval();
                     consts = loadconstants();
                     txtResult.Text = "Constants Loaded";
