@@ -127,7 +127,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job01_MainOpensTheStripWithTrayIconAndWritesFirstRunSettings()
+        public void MainOpensTheStripWithTrayIconAndWritesFirstRunSettings()
         {
             RunMain(() =>
             {
@@ -143,7 +143,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job02_EachBinaryOperation_AndTheFirstOperatorInFixedOrderIsTaken()
+        public void EachBinaryOperation_AndTheFirstOperatorInFixedOrderIsTaken()
         {
             Start();
             Assert.AreEqual("42", Enter("12+30"));
@@ -156,7 +156,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job03_Factorial()
+        public void Factorial()
         {
             Start();
             Assert.AreEqual(" 1", Enter("0!"));
@@ -167,7 +167,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job04_LastResultAsEitherOperand()
+        public void LastResultAsEitherOperand()
         {
             Start();
             Enter("6*7");
@@ -188,7 +188,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job05_BadInput()
+        public void BadInput()
         {
             Start();
             Assert.AreEqual("Please enter a valid expressition", Enter("hello"));
@@ -197,7 +197,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job06_StoreAConstant()
+        public void StoreAConstant()
         {
             Start();
             Assert.AreEqual("Constant Stored: ten =  10", Enter("const(ten=10)"));
@@ -206,7 +206,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job07_ReloadConstants()
+        public void ReloadConstants()
         {
             Start();
             Assert.AreEqual("Unable to load constants", Enter("reload"));
@@ -217,7 +217,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job08_SettingsWindowReadsTheRegistryAndOpensAgainAfterClosing()
+        public void SettingsWindowReadsTheRegistryAndOpensAgainAfterClosing()
         {
             Registry.CurrentUser.CreateSubKey(Key).SetValue("Tranparency", "False");
             Registry.CurrentUser.CreateSubKey(Key).SetValue("Constant Operaor", "True");
@@ -234,7 +234,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job09_SavedSettingsAreReadAtTheNextStart()
+        public void SavedSettingsAreReadAtTheNextStart()
         {
             Start();
             Enter("setts");
@@ -253,7 +253,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job10_TickingConstantOperatorSwitchesTheRunningCalculator()
+        public void TickingConstantOperatorSwitchesTheRunningCalculator()
         {
             Start();
             Enter("setts");
@@ -266,7 +266,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job11_ConstantOperatorRepeatsTheLastOperatorOnceOneIsSet()
+        public void ConstantOperatorRepeatsTheLastOperatorOnceOneIsSet()
         {
             Registry.CurrentUser.CreateSubKey(Key).SetValue("Constant Operaor", "True");
             Start();
@@ -279,7 +279,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job12_StartWithWindowsWritesTheRunKey()
+        public void StartWithWindowsWritesTheRunKey()
         {
             Start();
             Enter("setts");
@@ -288,7 +288,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job13_WidthIsSavedAfterAResizeAndRestoredAtTheNextStart()
+        public void WidthIsSavedAfterAResizeAndRestoredAtTheNextStart()
         {
             RunMain(() =>
             {
@@ -307,7 +307,7 @@ namespace TheCalcMan.Tests
         }
 
         [Test]
-        public void Job14_SnapsToEdges_HidesWithoutFocus_ComesBackFromTheTray_QuitsOnEscape()
+        public void SnapsToEdges_HidesWithoutFocus_ComesBackFromTheTray_QuitsOnEscape()
         {
             RunMain(() =>
             {
