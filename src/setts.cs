@@ -56,7 +56,7 @@ namespace TheCalcMan
             this.chkTransparency = new CheckBox();
             this.chkConstantOperator = new CheckBox();
             this.Button1 = new Button();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.btnSave.Font = new Font("Microsoft Sans Serif", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.btnSave.Location = new Point(145, 31);
             this.btnSave.Name = "btnSave";
@@ -97,14 +97,14 @@ namespace TheCalcMan
             this.Name = "setts";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Settings TheCalcMan";
-            base.ResumeLayout(false);
-            base.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         private void setts_Load(object sender, EventArgs e)
         {
             // Keeps the window above the calculator form, which would otherwise cover it.
-            base.TopMost = true;
+            this.TopMost = true;
             try
             {
                 // A missing key makes OpenSubKey return null and GetValue throw; the catch below
