@@ -20,8 +20,8 @@ namespace TheCalcMan
                 if (e.KeyCode == Keys.Return)
                 {
                     // In normal mode each expression stands alone. In constant-operator mode the
-                    // operator is remembered in lastOperator, so a bare number typed later is applied
-                    // to the last result.
+                    // operator is remembered in lastOperator, so a bare number typed later is
+                    // applied to the last result.
                     if (ConstantOperator == false)
                     {
                         Text = "TheCalcMan";
@@ -172,8 +172,8 @@ namespace TheCalcMan
                                             AfterCalc(result);
                                             break;
                                         }
-                                    // lastOperator is never set to "N", so this branch is not reached
-                                    // through the constant-operator path.
+                                    // lastOperator is never set to "N", so this branch is not
+                                    // reached through the constant-operator path.
                                     case "N":
                                         {
                                             txtResult.Text = "";
